@@ -1,0 +1,11 @@
+/// <summary>
+/// Plain data holder naming a callback.
+/// </summary>
+public class CallbackProps {
+
+	public string name;
+	
+	public CallbackProps()
+	{
+	}
+}
