@@ -131,7 +131,8 @@ public class DatabaseManager : MonoBehaviour {
 	}
 	
 	protected string GetScriptUrl(string script) {
-		return Constants.__PHP_SCRIPT_FOLDER + script;
+		// The PHP_SCRIPT_FOLDER setting, when set, points the statistics at another server.
+		return (System.Environment.GetEnvironmentVariable("PHP_SCRIPT_FOLDER") ?? Constants.__PHP_SCRIPT_FOLDER) + script;
 	}
 	
 	/// <summary>

@@ -61,7 +61,7 @@ public class ScenesManager : MonoBehaviour
 
 	public void InitAnimBackache()
 	{
-		if(_game.playerSex == PlayerSex.Man)
+		if(_game.playerSex == Sex.Male)
 		{
 			_animBackache = animBackache;
 		} else
@@ -311,7 +311,7 @@ public class ScenesManager : MonoBehaviour
 		string[] scenesH = new string[] { "Scene_Bathroom_Medecine_H", "Scene_Bedroom_Clean_H", "Scene_Kitchen_Eat_H", "Scene_Outside_Walk_H" };
 		string[] scenesF = new string[] { "Scene_Bathroom_Medecine_F", "Scene_Bedroom_Clean_F", "Scene_Kitchen_Eat_F", "Scene_Outside_Walk_F" };
 
-		if(_game.playerSex == PlayerSex.Man)
+		if(_game.playerSex == Sex.Male)
 		{
 			scenes = scenesH;
 		} else
