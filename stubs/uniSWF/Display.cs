@@ -82,6 +82,7 @@ namespace pumpkin.display
 	{
 		int _currentFrame = 1;
 		internal string label;
+		internal int frames = 100;
 		internal bool playing = true;
 
 		// The clip's own drawing: what the mouse hits when it is over the clip.
@@ -100,10 +101,11 @@ namespace pumpkin.display
 		{
 			name = linkage.Substring(linkage.LastIndexOf(':') + 1);
 			symbol = true;
+			frames = pumpkin.swf.Library.Frames(name);
 		}
 
 		public int currentFrame { get { return _currentFrame; } }
-		public int totalFrames { get { return symbol ? 100 : 1; } }
+		public int totalFrames { get { return symbol ? frames : 1; } }
 		public bool isPlaying { get { return playing; } }
 
 		public void gotoAndStop(int frame)
@@ -171,8 +173,13 @@ namespace pumpkin.text
 
 namespace pumpkin.swf
 {
-	// The SWF files the linkages name are missing; every linkage gives a blank symbol.
+	// The SWF files the linkages name are missing; every linkage gives a blank symbol of 100
+	// frames, but for the goal effect, whose 51 frames the HUD plays to their end.
 	internal static class Library
 	{
+		internal static int Frames(string symbol)
+		{
+			return symbol == "Hud_Goal_FX" ? 51 : 100;
+		}
 	}
 }
