@@ -38,7 +38,8 @@ public static class Player
 		switch (words[0])
 		{
 			case "click":
-				if (Mouse(MouseEvent.CLICK, arg)) Input.mouseUp = true;
+				Mouse(MouseEvent.CLICK, arg);
+				Input.mouseUp = true;
 				break;
 			case "over": Mouse(MouseEvent.MOUSE_ENTER, arg); break;
 			case "out": Mouse(MouseEvent.MOUSE_LEAVE, arg); break;
@@ -82,13 +83,13 @@ public static class Player
 
 	// The hit goes to the clip's own drawing, or to the outermost ancestor that keeps its
 	// children from the mouse; it bubbles up to the stage.
-	static bool Mouse(string type, string path)
+	static void Mouse(string type, string path)
 	{
 		DisplayObject obj = Find(path);
 		if (obj == null)
 		{
 			Engine.Print("[host] nothing at " + path);
-			return false;
+			return;
 		}
 		DisplayObject drawing = obj is MovieClip ? ((MovieClip)obj).drawing : obj;
 		DisplayObject target = drawing;
@@ -99,12 +100,11 @@ public static class Player
 		if (!hit)
 		{
 			Engine.Print("[host] " + path + " can't be hit");
-			return false;
+			return;
 		}
 		Vector2 at = obj.localToGlobal(new Vector2(0, 0));
 		MouseEvent e = new MouseEvent(type) { target = target, stageX = at.x, stageY = at.y };
 		for (DisplayObject o = target; o != null; o = o.parent) o.notify(e);
-		return true;
 	}
 
 	static void Type(string text)
