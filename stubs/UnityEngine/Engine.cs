@@ -204,7 +204,6 @@ namespace UnityEngine
 				((WWW)co.waitFor).Wait();
 				return true;
 			}
-			if (co.waitFor is Coroutine) return ((Coroutine)co.waitFor).done;
 			return frame > co.frame;
 		}
 
@@ -300,10 +299,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject original, Dictionary<Object, Object> map)
 		{
-			bool wasLoading = loading;
-			loading = true;
 			GameObject copy = new GameObject(original.name);
-			loading = wasLoading;
 			copy.activeSelf = original.activeSelf;
 			copy.transform.localPosition = original.transform.localPosition;
 			copy.transform.rotation = original.transform.rotation;

@@ -150,33 +150,27 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
-		internal bool isPlaying;
 
 		public bool Play()
 		{
-			isPlaying = true;
 			return true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission = true;
-		internal bool isPlaying;
 
 		public void Play()
 		{
-			isPlaying = true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 
