@@ -18,7 +18,7 @@ public class iTween : MonoBehaviour
 	public static Hashtable Hash(params object[] args)
 	{
 		Hashtable table = new Hashtable();
-		for (int i = 0; i + 1 < args.Length; i += 2) table[((string)args[i]).ToLowerInvariant()] = args[i + 1];
+		for (int i = 0; i + 1 < args.Length; i += 2) table[args[i]] = args[i + 1];
 		return table;
 	}
 
