@@ -799,8 +799,8 @@ public class Game : MonoBehaviour
             if (_nbDaysForwarded < 4)
             {
                 yield return new WaitForSeconds(4.0f - (_nbDaysForwarded * timePerDay));
-                _nbDaysForwarded = 0;
             }
+            _nbDaysForwarded = 0;
 
             _pause = false;
 

@@ -154,6 +154,10 @@ public class PlayTests
 			run.Run("wait 10");
 			Assert.Equal(new[] { 1, 0 }, new[] { run.Game.week, run.Game.day });
 			Assert.Equal("Semaine 2", Text("Hud_Time/currentWeek/input"));
+			run.Game.GetComponent<ScenarioManager>().Load("Rules.xml");
+			run.Game.execCallback("FD2");
+			run.Run("wait 3");
+			Assert.Equal(0f, (float)run.Game.variables["r"]);
 		}
 	}
 
