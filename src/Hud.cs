@@ -721,6 +721,9 @@ public class Hud : MonoBehaviour
 
 		// reset message text
 		_hudMessage.getChildByName<TextField>("message").text = string.Empty;
+		_permanentMessage = string.Empty;
+		_lastMessageTime = 0;
+		_messagesQueue.Clear();
 
 		_hudBlack.visible = true;
 		_hudBlack.alpha = 1.0f;

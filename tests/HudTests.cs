@@ -52,7 +52,7 @@ public class HudTests
 		}
 	}
 
-	// Job 23: the HUD exit button.
+	// Job 23: the HUD exit button; the next game starts with no message of this one.
 	[Fact]
 	public void ExitAsksThenNoResumesAndYesGoesToTheTitle()
 	{
@@ -64,8 +64,12 @@ public class HudTests
 			run.Run("click Hud_PopupYesNo/btnNo");
 			Assert.False(run.Shows("Hud_PopupYesNo"));
 			Assert.False(run.Game.pause);
+			run.PlayActivity("3");
 			run.Run("click Hud_Time/btnExit", "click Hud_PopupYesNo/btnYes", "wait 5");
 			Assert.True(run.Shows("ScreenTitle/btnOK"));
+			run.Run("click ScreenTitle/btnOK", "wait 4", "click ScreenProfile/btnProfile1", "wait 6");
+			run.StartScenario(1);
+			Assert.True(run.Shows("Hud_Message/message \"\""));
 		}
 	}
 
