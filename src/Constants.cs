@@ -31,7 +31,8 @@ public class Constants
 	public const string VERSION_NUMBER = "version 1.0.2";
 	public const string TUTOR_NAME = "Tuteur";
 	/// <summary>
-	/// Compiled into the build as a constant, so it can be read from the binary.
+	/// The default tutor password; the TUTOR_PASSWORD setting replaces it, so that a deployment
+	/// keeps its own password out of the build.
 	/// </summary>
 	public const string TUTOR_PASSWORD = "TUTOR_PASSWORD_PLACEHOLDER";
 	public const bool IS_LOCKED_VERSION = false;

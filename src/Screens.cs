@@ -1702,7 +1702,7 @@ public class Screens : MonoBehaviour
 	{
 		string text = _screenProfilePopupPassword.getChildByName<TextField>("input").text;
 
-		if (text == "TUTOR_PASSWORD_PLACEHOLDER")
+		if (text == (System.Environment.GetEnvironmentVariable("TUTOR_PASSWORD") ?? Constants.TUTOR_PASSWORD))
 		{
 			_screenProfilePopupPassword.visible = false;
 

@@ -157,7 +157,12 @@ public class MenuTests
 			Assert.True(Has(run.Screen(), P + "popupPassword/input2 \"•••\" RGBA(1.000, 0.000, 0.000"));
 			run.Run("wait 1");
 			Assert.True(Has(run.Screen(), P + "popupPassword/input2 \"•••\"") && !run.Screen().Any(l => l.Contains("input2") && l.Contains("RGBA")));
-			run.Run("click " + P + "popupPassword/btnCancel", "click " + P + "btnProfile8", "type " + Constants.TUTOR_PASSWORD, "click " + P + "popupPassword/btnOK", "wait 2.6");
+			// The TUTOR_PASSWORD setting replaces the built-in password.
+			System.Environment.SetEnvironmentVariable("TUTOR_PASSWORD", "s3cret");
+			run.Run("click " + P + "popupPassword/btnCancel", "click " + P + "btnProfile8", "type " + Constants.TUTOR_PASSWORD, "click " + P + "popupPassword/btnOK");
+			Assert.True(Has(run.Screen(), P + "popupPassword/input2"));
+			run.Run("click " + P + "popupPassword/btnCancel", "click " + P + "btnProfile8", "type s3cret", "click " + P + "popupPassword/btnOK", "wait 2.6");
+			System.Environment.SetEnvironmentVariable("TUTOR_PASSWORD", null);
 
 			Assert.True(Has(run.Screen(), S + "btnScenario2/title") && !Has(run.Screen(), S + "btnScenario1/locker") && !Has(run.Screen(), S + "btnScenario2/locker"));
 			Assert.Equal("Tuteur", run.Game.currentPlayer.name);
