@@ -96,6 +96,8 @@ public class GameData : MonoBehaviour
 			catch( System.Runtime.Serialization.SerializationException e )
 			{
 				Debug.LogError( "Failed to deserialize. Reason: " + e.Message );
+				data = new DataPlayers();
+				CreateEmptySlots();
 			} 
 			finally	
 			{

@@ -24,6 +24,8 @@ public class SaveFileTests
 			Write(run.SaveFile, new Version(1, 0));
 			run.Run("wait 1");
 			Assert.True(run.Printed("[error] Failed to deserialize. Reason: Unexpected type in save file: System.Version"));
+			run.Run("wait 6", "click ScreenTitle/btnOK", "wait 3.5");
+			Assert.True(run.Shows("ScreenProfile/btnProfile1 [frame 1/"));
 		}
 	}
 
