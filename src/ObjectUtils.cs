@@ -62,10 +62,9 @@ public static class ObjectUtils
 		Renderer[] renderers = target.GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in renderers)
 		{
-			// Reaching this object stops the whole loop, so renderers after it in the list keep
-			// their old shader.
+			// This object keeps its own shader; the renderers after it still change.
 			if(r.gameObject.name == "Faisceau cine")
-				return;
+				continue;
 			// Reading .material makes a separate material per renderer, so shared materials stay
 			// unchanged.
 			r.material.shader = shader;

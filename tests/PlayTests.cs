@@ -108,6 +108,12 @@ public class PlayTests
 			Assert.Equal(10f, Sante(run));
 			Assert.True(run.Printed("16-Feedback négatif"));
 			Assert.Equal(1, run.Game.currentScenario.currentObjectives[0].errorNb);
+
+			// A scene's "Faisceau cine" keeps its shader; the renderers after it change.
+			GameObject beam = new GameObject("Faisceau cine", typeof(Renderer)), body = new GameObject("body", typeof(Renderer));
+			body.transform.parent = beam.transform.parent = new GameObject("scene").transform;
+			ObjectUtils.SetShader(body.transform.parent, Shader.Find("Unlit"));
+			Assert.Equal(new[] { null, "Unlit" }, new[] { beam, body }.Select(o => o.renderer.material.shader?.name));
 		}
 	}
 
