@@ -808,9 +808,10 @@ public class Game : MonoBehaviour
 
             string[] vars = splitIntoVars(_forwardToDay);
             // vars[3] is the callback name taken from the original "day,week,text,callback"
-            // argument string. _forwardToDay is cleared only after the callback runs.
-            execCallback(vars[3]);
+            // argument string. _forwardToDay is cleared before the callback runs, so that the
+            // callback can start another forward.
             _forwardToDay = null;
+            execCallback(vars[3]);
         }
     }
 

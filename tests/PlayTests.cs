@@ -164,6 +164,9 @@ public class PlayTests
 			run.Game.execCallback("FD2");
 			run.Run("wait 3");
 			Assert.Equal(0f, (float)run.Game.variables["r"]);
+			// FD2's callback forwards once more, to day 4, then runs its own callback.
+			run.Run("wait 10");
+			Assert.Equal(new object[] { 3, 2f }, new object[] { run.Game.day, run.Game.variables["r"] });
 		}
 	}
 
