@@ -375,8 +375,7 @@ public class Game : MonoBehaviour
     /// <summary>
     /// For each group, picks at most one random priority-1 activity plus random priority-0
     /// activities to make three drawn in total, among available ones only. If fewer distinct
-    /// priority-0 activities exist than needed, the do-while loop never ends, and with none at all
-    /// the index access throws.
+    /// priority-0 activities exist than needed, all of them are drawn.
     /// </summary>
     private void DrawActivities()
     {
@@ -415,7 +414,7 @@ public class Game : MonoBehaviour
 
             List<int> rands = new List<int>();
 
-            for (int i = 0; i < nbActivitiesToDraw; i++)
+            for (int i = 0; i < nbActivitiesToDraw && i < activitiesFiltered.Count; i++)
             {
                 int index;
 
@@ -480,7 +479,7 @@ public class Game : MonoBehaviour
 
         List<int> rands = new List<int>();
 
-        for (int i = 0; i < nbActivitiesToDraw; i++)
+        for (int i = 0; i < nbActivitiesToDraw && i < activitiesFiltered.Count; i++)
         {
             int index;
 

@@ -319,6 +319,12 @@ public class PlayTests
 				Assert.Equal(3, drawn.Count);
 				Assert.Contains("4", drawn);
 			}
+			// A group with fewer available activities than slots draws those it has.
+			foreach (string id in new[] { "10", "11", "12" }) run.Game.activitiesState.Find(s => s.id == id).available = false;
+			run.Game.DrawActivities("VIE");
+			run.Game.activitiesState.Find(s => s.id == "12").available = true;
+			run.Game.DrawActivities("VIE");
+			Assert.Equal(new[] { "12" }, run.Game.activitiesState.Where(s => s.drawn && s.id.Length == 2).Select(s => s.id));
 		}
 	}
 
