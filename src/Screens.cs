@@ -746,21 +746,22 @@ public class Screens : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The tooltip follows the pointer 5 px right and 10 px above it.
+	/// The tooltip follows the pointer 5 px right and 10 px above it, in the layout units of the
+	/// scaled scenario screen that holds it.
 	/// </summary>
 	void OnScenarioButtonMove(CEvent e)
 	{
 		if (_screenScenarioTooltip.visible)
 		{
 			MouseEvent me = e as MouseEvent;
-			_screenScenarioTooltip.x = me.stageX + 5;
-			_screenScenarioTooltip.y = me.stageY - 10;
+			_screenScenarioTooltip.x = me.stageX / _widthRatio + 5;
+			_screenScenarioTooltip.y = me.stageY / _heightRatio - 10;
 
 			// If the tooltip would cross the 800 px layout width, it is placed on the left of the
 			// pointer, with 300 px allowed for its width.
 			if (_screenScenarioTooltip.x + _screenScenarioTooltip.width > 800)
 			{
-				_screenScenarioTooltip.x = me.stageX - 300 - 5;
+				_screenScenarioTooltip.x = me.stageX / _widthRatio - 300 - 5;
 			}
 		}
 	}
