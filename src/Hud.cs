@@ -1636,7 +1636,7 @@ public class Hud : MonoBehaviour
 			// choices
 			for (int i = 1; i <= 6; i++)
 			{
-				MovieClip btnChoice = _hudPopupActivity.getChildByName<MovieClip>("btnChoice" + (i + 1));
+				MovieClip btnChoice = _hudPopupActivity.getChildByName<MovieClip>("btnChoice" + i);
 				if (btnChoice != null && btnChoice.visible)
 				{
 					btnChoice.removeEventListener(MouseEvent.CLICK, OnButtonActivityClick);
@@ -1676,7 +1676,7 @@ public class Hud : MonoBehaviour
 		// choices
 		for (int i = 1; i <= 6; i++)
 		{
-			MovieClip btnChoice = _hudPopupActivity.getChildByName<MovieClip>("btnChoice" + (i + 1));
+			MovieClip btnChoice = _hudPopupActivity.getChildByName<MovieClip>("btnChoice" + i);
 			if (btnChoice != null && btnChoice.visible)
 			{
 				btnChoice.removeEventListener(MouseEvent.CLICK, OnButtonActivityClick);
