@@ -334,6 +334,7 @@ public class ScenesManager : MonoBehaviour
 		
 		GameObject scene = _mapScenes[idScene];
 		Scene sceneComponent = scene.GetComponent<Scene>();
+		_characterTexture = sceneComponent.textureCharacter;
 
 		_animBackache.SetActive(false);
 		_animBackache.transform.parent = scene.transform;
