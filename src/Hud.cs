@@ -1111,7 +1111,7 @@ public class Hud : MonoBehaviour
 		if (goal != null)
 		{
 			MovieClip button = goal.getChildByName<MovieClip>("button");
-			// The null checks only log the missing goal or button.
+			// The null checks log the missing goal or button; a missing goal is not tweened.
 			if (button != null)
 			{
 				button.removeEventListener(MouseEvent.CLICK, OnGoalClick);
@@ -1132,7 +1132,7 @@ public class Hud : MonoBehaviour
 		Hashtable parameters = new Hashtable();
 		parameters.Add("time", 0.5f);
 		parameters.Add("gotoAndStop", 1);
-		Tweener.addTween(goal, parameters);
+		if (goal != null) Tweener.addTween(goal, parameters);
 	}
 
 	public void CloseGoal(int index, string callback = null)
