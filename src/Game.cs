@@ -43,7 +43,7 @@ public class Game : MonoBehaviour
     [HideInInspector]
     public List<ActivityState> activitiesState;
 
-    private List<ListenerProps> _listeners;
+    private List<ListenerProps> _listeners = new List<ListenerProps>();
     private List<CallbackProps> _callbacks;
 
     [HideInInspector]
