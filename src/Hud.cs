@@ -68,6 +68,8 @@ public class Hud : MonoBehaviour
 	
 	private string				_permanentMessage;
 	private float				_messageDisplayTime = 10.0f;
+	// The conclusion text's height in the popup's design, which its layout at scale 1 fits.
+	private float				_conclusionTextHeight;
 
 	private float				_widthRatio;
 	private float				_heightRatio;
@@ -191,6 +193,7 @@ public class Hud : MonoBehaviour
 		_hudPopupConclusion.getChildByName<MovieClip>("btnOK").addEventListener(MouseEvent.MOUSE_ENTER, OnButtonEnter);
 		_hudPopupConclusion.getChildByName<MovieClip>("btnOK").addEventListener(MouseEvent.MOUSE_LEAVE, OnButtonLeave);
 		_hudPopupConclusion.visible = false;
+		_conclusionTextHeight = _hudPopupConclusion.getChildByName<TextField>("description").height;
 
 		// popup new day
 		
@@ -1867,13 +1870,13 @@ public class Hud : MonoBehaviour
 
 		// Resets position, background scale and button position before measuring, so the popup's
 		// size does not build up across calls.
-		_hudPopupConclusion.y = 287;
+		_hudPopupConclusion.y = 287 * _heightRatio;
 		_hudPopupConclusion.getChildByName<MovieClip>("background").scaleY = 1;
 		_hudPopupConclusion.getChildByName<MovieClip>("btnOK").y = 161;
 		TextField popupText = _hudPopupConclusion.getChildByName<TextField>("description");
-		float oldHeight = popupText.height;
+		float oldHeight = _conclusionTextHeight;
 		popupText.text = value;
-		// The layout is recalculated only when the new text changes the field's height.
+		// The layout is recalculated only when the new text's height differs from the design's.
 		float delta = oldHeight - popupText.height;
 		if (delta != 0)
 		{
