@@ -1157,7 +1157,7 @@ public class Hud : MonoBehaviour
 		{
 			Hashtable parameters = new Hashtable();
 			parameters.Add("time", 0.7);
-			parameters.Add("y", 60 * _widthRatio);
+			parameters.Add("y", 60 * _heightRatio);
 			Tweener.addTween(_hudGoals[0], parameters);
 		}
 
