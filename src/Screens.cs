@@ -220,7 +220,7 @@ public class Screens : MonoBehaviour
 		_screenCredits.getChildByName<MovieClip>("btnMentionsLegales").addEventListener(MouseEvent.MOUSE_LEAVE, OnButtonLeave);
 
 		// Credits and legal notice are added now but kept hidden. The title, credits and legal
-		// buttons only swap visibility between them and never re-create these clips.
+		// buttons only swap visibility between them; leaving the title removes these clips.
 		_stage.addChild(_screenCredits);
 
 		_screenCredits.visible = false;
@@ -266,6 +266,8 @@ public class Screens : MonoBehaviour
 		_screenTitle.visible = false;
 
 		_stage.removeChild(_screenTitle);
+		_stage.removeChild(_screenCredits);
+		_stage.removeChild(_screenMentionsLegales);
 
 		_game.OnScreenTitleClosed();
 	}
