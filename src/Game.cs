@@ -1190,9 +1190,6 @@ public class Game : MonoBehaviour
 
     private void checkListeners(string type)
     {
-        // Listeners exist only once DelayScenario has run, so a check before that does nothing.
-        if (_listeners == null) return;
-        
         List<ListenerProps> props = _listeners.FindAll(obj => obj.type == type);
         foreach (ListenerProps prop in props)
         {
