@@ -1126,16 +1126,16 @@ public class Hud : MonoBehaviour
 			{
 				Debug.Log("goal button is null for goal: " + index);
 			}
+
+			Hashtable parameters = new Hashtable();
+			parameters.Add("time", 0.5f);
+			parameters.Add("gotoAndStop", 1);
+			Tweener.addTween(goal, parameters);
 		}
 		else
 		{
 			Debug.Log("goal is null, index: " + index);
 		}
-
-		Hashtable parameters = new Hashtable();
-		parameters.Add("time", 0.5f);
-		parameters.Add("gotoAndStop", 1);
-		if (goal != null) Tweener.addTween(goal, parameters);
 	}
 
 	public void CloseGoal(int index, string callback = null)
