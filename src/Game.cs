@@ -111,7 +111,7 @@ public class Game : MonoBehaviour
 
     public void OnScreenTitleClosed()
     {
-        GetComponent<ScenariosManager>().Load("Scenarios.xml");
+        GetComponent<ScenariosManager>().Load(Constants.FILENAME_SCENARIOS);
     }
 
     private void OnScenariosLoaded(string data)
@@ -128,7 +128,7 @@ public class Game : MonoBehaviour
 
         currentScenario = currentPlayer.scenarios.Find(obj => obj.id == scenarioInfo.id);
 
-        GetComponent<ActivitiesManager>().Load("Activities.xml");
+        GetComponent<ActivitiesManager>().Load(Constants.FILENAME_ACTIVITIES);
         GetComponent<ScenarioManager>().Load(scenarioInfo.filename);
     }
 
@@ -249,7 +249,7 @@ public class Game : MonoBehaviour
         {
             switch (screenName)
             {
-                case "screenScenario":
+                case Constants.SCREEN_SCENARIO:
                     screens.ShowScenario();
                     break;
                 default:

@@ -49,7 +49,7 @@ public class GameData : MonoBehaviour
 	{
 		// Set before any serialization happens, so Init must run before Save or Load.
 		System.Environment.SetEnvironmentVariable ("MONO_REFLECTION_SERIALIZER", "yes");
-		_filePath = Application.persistentDataPath + "/player.dat";
+		_filePath = Application.persistentDataPath + "/" + Constants.FILENAME_SAVE;
 	}
 	
 	public static void Save()
@@ -192,7 +192,7 @@ public class GameData : MonoBehaviour
 	{
 		if( _playerTutor == null )
 		{
-			_playerTutor = new DataPlayer( "Tuteur" );
+			_playerTutor = new DataPlayer( Constants.TUTOR_NAME );
 			_playerTutor.scenarios = new List<DataScenario>( );
 			for( int i=1; i<=ScenariosManager.scenarios.scenarios.Count; i++ )
 			{

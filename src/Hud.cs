@@ -973,7 +973,7 @@ public class Hud : MonoBehaviour
 		_game.replayGame = false;
 		_game.tutoEnabled = false;
 		SoundManager2.ChangeMusic("eltatec-loop");
-		Hide("screenTitle");
+		Hide(Constants.SCREEN_TITLE);
 	}
 	
 	private void OnExitButtonNoClick(CEvent e)
@@ -1718,11 +1718,11 @@ public class Hud : MonoBehaviour
 		// A full success is never downgraded. An average result is recorded only if the scenario
 		// has not already been fully won. Any other result is recorded only when nothing has been
 		// recorded yet.
-		if (success == "gameoverSuccess")
+		if (success == Constants.GAMEOVER_SUCCESS)
 		{
-			if (_game.currentScenario.success != "gameoverSuccess")
+			if (_game.currentScenario.success != Constants.GAMEOVER_SUCCESS)
 			{
-				_game.currentScenario.success = "gameoverSuccess";
+				_game.currentScenario.success = Constants.GAMEOVER_SUCCESS;
 				_game.currentScenario.newlySuccess = true;
 
 				int scenariosCount = _game.currentPlayer.scenarios.Count;
@@ -1735,11 +1735,11 @@ public class Hud : MonoBehaviour
 				}
 			}
 		}
-		else if (success == "gameoverSuccessAverage")
+		else if (success == Constants.GAMEOVER_SUCCESS_AVERAGE)
 		{
-			if (_game.currentScenario.success != "gameoverSuccess")
+			if (_game.currentScenario.success != Constants.GAMEOVER_SUCCESS)
 			{
-				_game.currentScenario.success = "gameoverSuccessAverage";
+				_game.currentScenario.success = Constants.GAMEOVER_SUCCESS_AVERAGE;
 				_game.currentScenario.newlySuccess = true;
 
 				int scenariosCount = _game.currentPlayer.scenarios.Count;
@@ -1757,7 +1757,7 @@ public class Hud : MonoBehaviour
 		}
 
 		// Objectives are saved and detailed stats sent for every result except a failure.
-		if (success != "gameoverFailed")
+		if (success != Constants.GAMEOVER_FAILED)
 		{
 			_game.currentScenario.SaveCurrentObjectives();
 			StartCoroutine(DatabaseManager.instance.AddScenarioDetailedStat(_game.currentScenario.id, _game.currentScenario.GetSavedObjectivesToJsonNode().ToString()));
@@ -1766,7 +1766,7 @@ public class Hud : MonoBehaviour
 		// Progress is saved after the scenario flags and unlocks have been updated.
 		GameData.Save();
 
-		if (success == "gameoverFailed")
+		if (success == Constants.GAMEOVER_FAILED)
 		{
 			StartCoroutine(DatabaseManager.instance.AddScenarioGameOverStat(_game.currentScenario.id));
 			SoundManager2.GOPlaySound("29-perdu");
@@ -1781,7 +1781,7 @@ public class Hud : MonoBehaviour
 			parameters.Add("gotoAndStop", gameover.totalFrames);
 			Tweener.addTween(gameover, parameters);
 		}
-		else if (success == "gameoverSuccessAverage")
+		else if (success == Constants.GAMEOVER_SUCCESS_AVERAGE)
 		{
 			SoundManager2.GOPlaySound("28-gagné");
 			_hudPopupGameOver.getChildByName<MovieClip>("icon").gotoAndStop(2);
@@ -1824,10 +1824,10 @@ public class Hud : MonoBehaviour
 	{
 		// Replay is offered for every result except a full success. The quit button reads
 		// "Suivant" when the scenario was passed and "Menu" when it failed.
-		_hudPopupGameOver.getChildByName<MovieClip>("btnReplay").visible = (_gameoverSuccess != "gameoverSuccess");
+		_hudPopupGameOver.getChildByName<MovieClip>("btnReplay").visible = (_gameoverSuccess != Constants.GAMEOVER_SUCCESS);
 		_hudPopupGameOver.getChildByName<MovieClip>("btnQuit").visible = true;
 		
-		if (_gameoverSuccess != "gameoverFailed")
+		if (_gameoverSuccess != Constants.GAMEOVER_FAILED)
 		{
 			_hudPopupGameOver.getChildByName<MovieClip>("btnQuit").getChildByName<TextField>("textfield").text = "Suivant";
 		}
@@ -1841,7 +1841,7 @@ public class Hud : MonoBehaviour
 	{
 		_hudPopupGameOver.visible = false;
 		_game.replayGame = true;
-		Hide("screenScenario");
+		Hide(Constants.SCREEN_SCENARIO);
 	}
 	
 	private void OnButtonQuitClick(CEvent e)
@@ -1851,10 +1851,10 @@ public class Hud : MonoBehaviour
 		
 		// After a failure the player goes straight back to the scenario screen. Otherwise the
 		// recap conclusion popup is shown first.
-		if (_gameoverSuccess == "gameoverFailed")
+		if (_gameoverSuccess == Constants.GAMEOVER_FAILED)
 		{
 			SoundManager2.ChangeMusic("eltatec-loop");
-			Hide("screenScenario");
+			Hide(Constants.SCREEN_SCENARIO);
 		}
 		else
 		{
@@ -1897,7 +1897,7 @@ public class Hud : MonoBehaviour
 
 		_hudPopupConclusion.visible = false;
 		SoundManager2.ChangeMusic("eltatec-loop");
-		Hide("screenScenario");
+		Hide(Constants.SCREEN_SCENARIO);
 	}
 
 	public void SetPlayerName(string value)

@@ -162,8 +162,8 @@ public class Screens : MonoBehaviour
 		_screenTitle.getChildByName<MovieClip>("btnSettings").addEventListener(MouseEvent.MOUSE_LEAVE, OnButtonLeave);
 		_screenTitle.getChildByName<MovieClip>("btnSettings").visible = false;
 
-		// Hard-coded version label shown on the title screen.
-		_screenTitle.getChildByName<TextField>("version").text = "version 1.0.2";
+		// Version label shown on the title screen.
+		_screenTitle.getChildByName<TextField>("version").text = Constants.VERSION_NUMBER;
 
 		// The screen starts fully transparent; FadeScreenIn below takes it to alpha 1 over 0.7 s.
 		_screenTitle.alpha = 0;
@@ -494,9 +494,9 @@ public class Screens : MonoBehaviour
 						// The check mark shows for any played scenario except a failed one. Its
 						// last frame is the finished tick. The drop is on frame 2 only for a full
 						// success.
-						button.getChildByName<MovieClip>("coche").visible = scenario.played && scenario.success != "gameoverFailed";
+						button.getChildByName<MovieClip>("coche").visible = scenario.played && scenario.success != Constants.GAMEOVER_FAILED;
 						button.getChildByName<MovieClip>("coche").gotoAndStop(button.getChildByName<MovieClip>("coche").totalFrames);
-						button.getChildByName<MovieClip>("goutte").gotoAndStop(scenario.success == "gameoverSuccess" ? 2 : 1);
+						button.getChildByName<MovieClip>("goutte").gotoAndStop(scenario.success == Constants.GAMEOVER_SUCCESS ? 2 : 1);
 					}
 
 					button.getChildByName<MovieClip>("locker").visible = false;
@@ -629,7 +629,7 @@ public class Screens : MonoBehaviour
 
 				// The drop and stars follow only a full success; other outcomes just show the
 				// check.
-				if (scenario.success == "gameoverSuccess")
+				if (scenario.success == Constants.GAMEOVER_SUCCESS)
 				{
 					args.Add("onCompleteGameObject", this.gameObject);
 					args.Add("onCompleteGameMethod", "OnButtonSucceeded");
@@ -650,7 +650,7 @@ public class Screens : MonoBehaviour
 				args = new Hashtable();
 				// The unlock waits 1 s unless it is the first scenario, and 1 s more when this
 				// record's success is a full success. Delays range from 0 to 2 s.
-				args.Add("delay", (i > 0 ? 1.0 : 0.0) + (scenario.success == "gameoverSuccess" ? 1.0 : 0.0));
+				args.Add("delay", (i > 0 ? 1.0 : 0.0) + (scenario.success == Constants.GAMEOVER_SUCCESS ? 1.0 : 0.0));
 				args.Add("time", 1f * locker.totalFrames / 24f);
 				args.Add("gotoAndStop", locker.totalFrames);
 				args.Add("onStartGameObject", this.gameObject);
@@ -1166,7 +1166,7 @@ public class Screens : MonoBehaviour
 			else
 			{
 				button.gotoAndStop(3);
-				button.getChildByName<TextField>("nom").text = "Tuteur";
+				button.getChildByName<TextField>("nom").text = Constants.TUTOR_NAME;
 				button.getChildByName<TextField>("nom").mouseEnabled = false;
 				button.getChildByName<TextField>("nom").mouseChildrenEnabled = false;
 				button.getChildByName<MovieClip>("btn_hover").mouseChildrenEnabled = false;
@@ -1365,7 +1365,7 @@ public class Screens : MonoBehaviour
 							if (found)
 							{
 								_game.currentPlayer.scenarios[indexFound].played = true;
-								_game.currentPlayer.scenarios[indexFound].success = "gameoverSuccess";
+								_game.currentPlayer.scenarios[indexFound].success = Constants.GAMEOVER_SUCCESS;
 								_game.currentPlayer.scenarios[indexFound].newlyCreated = false;
 								_game.currentPlayer.scenarios[indexFound].newlySuccess = false;
 							}
@@ -1373,7 +1373,7 @@ public class Screens : MonoBehaviour
 							{
 								_game.currentPlayer.scenarios.Add(new DataScenario(ScenariosManager.scenarios.scenarios[i].id));
 								_game.currentPlayer.scenarios[_game.currentPlayer.scenarios.Count - 1].played = true;
-								_game.currentPlayer.scenarios[_game.currentPlayer.scenarios.Count - 1].success = "gameoverSuccess";
+								_game.currentPlayer.scenarios[_game.currentPlayer.scenarios.Count - 1].success = Constants.GAMEOVER_SUCCESS;
 								_game.currentPlayer.scenarios[_game.currentPlayer.scenarios.Count - 1].newlyCreated = false;
 								_game.currentPlayer.scenarios[_game.currentPlayer.scenarios.Count - 1].newlySuccess = false;
 							}
