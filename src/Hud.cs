@@ -88,7 +88,7 @@ public class Hud : MonoBehaviour
 
 	private	List<string>		_popupChoices;
 	private	MovieClip			_hudPopupChoiceVisible = null;
-	private string				_gameoverSuccess;
+	private string				_gameoverResult;
 
 	public enum GroupActivity
 	{
@@ -602,10 +602,10 @@ public class Hud : MonoBehaviour
 
 	public void setWheels()
 	{
-		Vector2[] dim_1 = new Vector2[] { new Vector2(400, -29) };
-		Vector2[] dim_2 = new Vector2[] { new Vector2(302, -29), new Vector2(495, -29) };
-		Vector2[] dim_3 = new Vector2[] { new Vector2(204, -29), new Vector2(400, -29), new Vector2(592, -29) };
-		Vector2[] dim_4 = new Vector2[] { new Vector2(110, -29), new Vector2(302, -29), new Vector2(495, -29), new Vector2(687, -29) };
+		Vector2[] wheelsPos1 = new Vector2[] { new Vector2(400, -29) };
+		Vector2[] wheelsPos2 = new Vector2[] { new Vector2(302, -29), new Vector2(495, -29) };
+		Vector2[] wheelsPos3 = new Vector2[] { new Vector2(204, -29), new Vector2(400, -29), new Vector2(592, -29) };
+		Vector2[] wheelsPos4 = new Vector2[] { new Vector2(110, -29), new Vector2(302, -29), new Vector2(495, -29), new Vector2(687, -29) };
 
 		Setting setting = ScenarioManager.scenario.settings.Find(obj => obj.id == "ACTIVITIES");
 		// ACTIVITIES is a comma-separated list of wheel codes. Lists of 1 to 4 entries each pick a
@@ -615,19 +615,19 @@ public class Hud : MonoBehaviour
 		Vector2[] wheelsPos = null;
 		if (wheels.Length == 1)
 		{
-			wheelsPos = (Vector2[])dim_1.Clone();
+			wheelsPos = wheelsPos1;
 		}
 		else if (wheels.Length == 2)
 		{
-			wheelsPos = (Vector2[])dim_2.Clone();
+			wheelsPos = wheelsPos2;
 		}
 		else if (wheels.Length == 3)
 		{
-			wheelsPos = (Vector2[])dim_3.Clone();
+			wheelsPos = wheelsPos3;
 		}
 		else if (wheels.Length == 4)
 		{
-			wheelsPos = (Vector2[])dim_4.Clone();
+			wheelsPos = wheelsPos4;
 		}
 
 		// All wheels are hidden first, so wheels not listed stay hidden. Codes that match no case
@@ -1292,9 +1292,8 @@ public class Hud : MonoBehaviour
 		_callback = callback;
 		_forwardTime = forwardTime;
 
-		string val = value;
 		// Puts each sentence on its own line before the line count is measured.
-		val = val.Replace(". ", ".\n");
+		string val = value.Replace(". ", ".\n");
 
 		// Resets to frame 1, sets the text, then measures the wrapped line count. The frame whose
 		// background fits that many lines is selected next.
@@ -1425,24 +1424,23 @@ public class Hud : MonoBehaviour
 
 		_game.pause = true;
 		
-		string[] tmpVars = Game.splitIntoVars(param);
+		string[] vars = Game.splitIntoVars(param);
 		// The first entry of param is the question's text id and every later entry is a choice id,
 		// so the choice count is one less than the array length.
-		int nbChoices = tmpVars.Length - 1;
+		int nbChoices = vars.Length - 1;
 		_popupChoices = new List<string>();
 
-		int numLines = nbChoices;
 		// The popup frame number equals the choice count, so frame 2 shows two buttons and frame 3
 		// shows three.
-		_hudPopupChoice3.gotoAndStop(numLines);
-		_hudPopupChoice3.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(tmpVars[0]);
+		_hudPopupChoice3.gotoAndStop(nbChoices);
+		_hudPopupChoice3.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(vars[0]);
 		
 		for (int i = 1; i <= nbChoices; i++)
 		{
-			_popupChoices.Add(tmpVars[i]);
+			_popupChoices.Add(vars[i]);
 			MovieClip btnChoice = _hudPopupChoice3.getChildByName<MovieClip>("btnChoice" + i);
 			btnChoice.gotoAndStop(1);
-			btnChoice.getChildByName<TextField>("txt").text = ScenarioManager.GetTextById(tmpVars[i]);
+			btnChoice.getChildByName<TextField>("txt").text = ScenarioManager.GetTextById(vars[i]);
 			btnChoice.addEventListener(MouseEvent.CLICK, OnButtonChoiceClick);
 		}
 
@@ -1463,20 +1461,19 @@ public class Hud : MonoBehaviour
 
 		_game.pause = true;
 		
-		string[] tmpVars = Game.splitIntoVars(param);
-		int nbChoices = tmpVars.Length - 1;
+		string[] vars = Game.splitIntoVars(param);
+		int nbChoices = vars.Length - 1;
 		_popupChoices = new List<string>();
 
-		int numLines = nbChoices;
-		_hudPopupChoice2.gotoAndStop(numLines);
-		_hudPopupChoice2.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(tmpVars[0]);
+		_hudPopupChoice2.gotoAndStop(nbChoices);
+		_hudPopupChoice2.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(vars[0]);
 		
 		for (int i = 1; i <= nbChoices; i++)
 		{
-			_popupChoices.Add(tmpVars[i]);
+			_popupChoices.Add(vars[i]);
 			MovieClip btnChoice = _hudPopupChoice2.getChildByName<MovieClip>("btnChoice" + i);
 			btnChoice.gotoAndStop(1);
-			btnChoice.getChildByName<TextField>("txt").text = ScenarioManager.GetTextById(tmpVars[i]);
+			btnChoice.getChildByName<TextField>("txt").text = ScenarioManager.GetTextById(vars[i]);
 			btnChoice.addEventListener(MouseEvent.CLICK, OnButtonChoiceClick);
 		}
 
@@ -1508,12 +1505,12 @@ public class Hud : MonoBehaviour
 			}
 		}
 		
-		string tmbBtnName = (e.currentTarget as MovieClip).name;
-		_hudPopupChoiceVisible.getChildByName<MovieClip>(tmbBtnName).gotoAndStop(2);
+		string buttonName = (e.currentTarget as MovieClip).name;
+		_hudPopupChoiceVisible.getChildByName<MovieClip>(buttonName).gotoAndStop(2);
 		
 		// Reads the choice number from the last character of the button name, so this works only
 		// for btnChoice1 to btnChoice9. The number is 1-based, hence index - 1.
-		int index = int.Parse(tmbBtnName.Substring(tmbBtnName.Length - 1));
+		int index = int.Parse(buttonName.Substring(buttonName.Length - 1));
 		_choice = _popupChoices[index - 1];
 	}
 	
@@ -1557,26 +1554,26 @@ public class Hud : MonoBehaviour
 
 		_game.pause = true;
 		
-		string[] tmpVars = Game.splitIntoVars(param);
-		int nbChoices = tmpVars.Length - 1;
+		string[] vars = Game.splitIntoVars(param);
+		int nbChoices = vars.Length - 1;
 		_popupActivities = new List<Activity>();
 
 		// Two activity buttons sit on each row, so the row count is the choice count divided by
 		// two, rounded up. For example, 5 choices give 3 rows, which is 6 slots with the last slot
 		// hidden.
-		int numLines = ((nbChoices / 2) + (nbChoices % 2));
-		_hudPopupActivity.gotoAndStop(numLines);
-		_hudPopupActivity.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(tmpVars[0]);
+		int numRows = ((nbChoices / 2) + (nbChoices % 2));
+		_hudPopupActivity.gotoAndStop(numRows);
+		_hudPopupActivity.getChildByName<TextField>("description").text = ScenarioManager.GetTextById(vars[0]);
 
 		// Walks every slot on the chosen frame. Slots past the supplied choices are hidden so
 		// buttons left over from an earlier, larger popup do not show.
-		for (int i = 0; i < (numLines * 2); i++)
+		for (int i = 0; i < (numRows * 2); i++)
 		{
 			MovieClip btnChoice = _hudPopupActivity.getChildByName<MovieClip>("btnChoice" + (i + 1));
-			// tmpVars[0] is the description text id, so choice i is read from tmpVars[i + 1].
-			if (i < tmpVars.Length - 1)
+			// vars[0] is the description text id, so choice i is read from vars[i + 1].
+			if (i < vars.Length - 1)
 			{
-				Activity activity = ActivitiesManager.getActivityById(tmpVars[i + 1]);
+				Activity activity = ActivitiesManager.getActivityById(vars[i + 1]);
 				_popupActivities.Add(activity);
 				btnChoice.gotoAndStop(1);
 				btnChoice.getChildByName<TextField>("txt").text = activity.name;
@@ -1621,8 +1618,8 @@ public class Hud : MonoBehaviour
 			}
 		}
 		
-		string tmbBtnName = (e.currentTarget as MovieClip).name;
-		_hudPopupActivity.getChildByName<MovieClip>(tmbBtnName).gotoAndStop(2);
+		string buttonName = (e.currentTarget as MovieClip).name;
+		_hudPopupActivity.getChildByName<MovieClip>(buttonName).gotoAndStop(2);
 		
 		string activityName = (e.currentTarget as MovieClip).getChildByName<TextField>("txt").text;
 		// Maps the clicked label back to its activity id by name. If two activities share a name,
@@ -1707,18 +1704,18 @@ public class Hud : MonoBehaviour
 		_popupActivities = null;
 	}
 
-	public void SetGameOver(string text, string success)
+	public void SetGameOver(string text, string result)
 	{
 		// Music is stopped for the results screen.
 		SoundManager2.PlayMusic(false);
 		_game.tutoEnabled = false;
-		_gameoverSuccess = success;
+		_gameoverResult = result;
 		_game.currentScenario.played = true;
 
 		// A full success is never downgraded. An average result is recorded only if the scenario
 		// has not already been fully won. Any other result is recorded only when nothing has been
 		// recorded yet.
-		if (success == Constants.GAMEOVER_SUCCESS)
+		if (result == Constants.GAMEOVER_SUCCESS)
 		{
 			if (_game.currentScenario.success != Constants.GAMEOVER_SUCCESS)
 			{
@@ -1735,7 +1732,7 @@ public class Hud : MonoBehaviour
 				}
 			}
 		}
-		else if (success == Constants.GAMEOVER_SUCCESS_AVERAGE)
+		else if (result == Constants.GAMEOVER_SUCCESS_AVERAGE)
 		{
 			if (_game.currentScenario.success != Constants.GAMEOVER_SUCCESS)
 			{
@@ -1753,11 +1750,11 @@ public class Hud : MonoBehaviour
 		}
 		else if (_game.currentScenario.success == null)
 		{
-			_game.currentScenario.success = success;
+			_game.currentScenario.success = result;
 		}
 
 		// Objectives are saved and detailed stats sent for every result except a failure.
-		if (success != Constants.GAMEOVER_FAILED)
+		if (result != Constants.GAMEOVER_FAILED)
 		{
 			_game.currentScenario.SaveCurrentObjectives();
 			StartCoroutine(DatabaseManager.instance.AddScenarioDetailedStat(_game.currentScenario.id, _game.currentScenario.GetSavedObjectivesToJsonNode().ToString()));
@@ -1766,7 +1763,7 @@ public class Hud : MonoBehaviour
 		// Progress is saved after the scenario flags and unlocks have been updated.
 		GameData.Save();
 
-		if (success == Constants.GAMEOVER_FAILED)
+		if (result == Constants.GAMEOVER_FAILED)
 		{
 			StartCoroutine(DatabaseManager.instance.AddScenarioGameOverStat(_game.currentScenario.id));
 			SoundManager2.GOPlaySound("29-perdu");
@@ -1781,7 +1778,7 @@ public class Hud : MonoBehaviour
 			parameters.Add("gotoAndStop", gameover.totalFrames);
 			Tweener.addTween(gameover, parameters);
 		}
-		else if (success == Constants.GAMEOVER_SUCCESS_AVERAGE)
+		else if (result == Constants.GAMEOVER_SUCCESS_AVERAGE)
 		{
 			SoundManager2.GOPlaySound("28-gagné");
 			_hudPopupGameOver.getChildByName<MovieClip>("icon").gotoAndStop(2);
@@ -1824,10 +1821,10 @@ public class Hud : MonoBehaviour
 	{
 		// Replay is offered for every result except a full success. The quit button reads
 		// "Suivant" when the scenario was passed and "Menu" when it failed.
-		_hudPopupGameOver.getChildByName<MovieClip>("btnReplay").visible = (_gameoverSuccess != Constants.GAMEOVER_SUCCESS);
+		_hudPopupGameOver.getChildByName<MovieClip>("btnReplay").visible = (_gameoverResult != Constants.GAMEOVER_SUCCESS);
 		_hudPopupGameOver.getChildByName<MovieClip>("btnQuit").visible = true;
 		
-		if (_gameoverSuccess != Constants.GAMEOVER_FAILED)
+		if (_gameoverResult != Constants.GAMEOVER_FAILED)
 		{
 			_hudPopupGameOver.getChildByName<MovieClip>("btnQuit").getChildByName<TextField>("textfield").text = "Suivant";
 		}
@@ -1851,7 +1848,7 @@ public class Hud : MonoBehaviour
 		
 		// After a failure the player goes straight back to the scenario screen. Otherwise the
 		// recap conclusion popup is shown first.
-		if (_gameoverSuccess == Constants.GAMEOVER_FAILED)
+		if (_gameoverResult == Constants.GAMEOVER_FAILED)
 		{
 			SoundManager2.ChangeMusic("eltatec-loop");
 			Hide(Constants.SCREEN_SCENARIO);
@@ -2080,21 +2077,21 @@ public class Hud : MonoBehaviour
 		
 		// Maps health from the 0..20 range onto the gauge's frames. With a 100-frame gauge, health
 		// 10 lands on frame 50 and health 20 on the last frame.
-		float tmpValue = (value / 20.0f) * _hudHealth.totalFrames;
+		float targetFrame = (value / 20.0f) * _hudHealth.totalFrames;
 		
 		if (!animate)
 		{
 			// A zero-length tween jumps straight to the frame without playing a sound.
 			Hashtable parameters = new Hashtable();
 			parameters.Add("time", 0);
-			parameters.Add("gotoAndStop", tmpValue);
+			parameters.Add("gotoAndStop", targetFrame);
 			Tweener.addTween(_hudHealth, parameters);
 		}
 		else
 		{
 			// Compares the target frame with the current one before tweening, so the rising or
 			// falling sound matches the direction of the change.
-			if (tmpValue > _hudHealth.currentFrame)
+			if (targetFrame > _hudHealth.currentFrame)
 			{
 				SoundManager2.GOPlaySound("17-Jauge positif");
 			}
@@ -2115,7 +2112,7 @@ public class Hud : MonoBehaviour
 			
 			Hashtable parameters = new Hashtable();
 			parameters.Add("time", 1);
-			parameters.Add("gotoAndStop", tmpValue);
+			parameters.Add("gotoAndStop", targetFrame);
 			Tweener.addTween(_hudHealth, parameters);
 		}
 	}
