@@ -4,7 +4,6 @@ using pumpkin.display;
 using pumpkin.text;
 using pumpkin.events;
 using pumpkin.tweener;
-using pumpkin.events;
 
 /// <summary>
 /// Builds and drives every menu screen on the uniSWF stage. Each Show method creates a fresh clip,
@@ -55,7 +54,7 @@ public class Screens : MonoBehaviour
 	/// must match where these buttons sit in the scenario screen layout.
 	/// </summary>
 	int _scenarioReportBtnY = 443;
-	int _scenariobackBtnY = 498;
+	int _scenarioBackBtnY = 498;
 
 	int _profileIndex;
 
@@ -340,29 +339,29 @@ public class Screens : MonoBehaviour
 	/// </summary>
 	void OnSettingsButtonEnter(CEvent e)
 	{
-		MovieClip b = (MovieClip)e.target;
+		MovieClip button = (MovieClip)e.target;
 
-		if (b.currentFrame == 1)
+		if (button.currentFrame == 1)
 		{
-			b.gotoAndStop(2);
+			button.gotoAndStop(2);
 		}
-		else if (b.currentFrame == 4)
+		else if (button.currentFrame == 4)
 		{
-			b.gotoAndStop(5);
+			button.gotoAndStop(5);
 		}
 	}
 
 	void OnSettingsButtonLeave(CEvent e)
 	{
-		MovieClip b = (MovieClip)e.target;
+		MovieClip button = (MovieClip)e.target;
 		
-		if (b.currentFrame == 2)
+		if (button.currentFrame == 2)
 		{
-			b.gotoAndStop(1);
+			button.gotoAndStop(1);
 		}
-		else if (b.currentFrame == 5)
+		else if (button.currentFrame == 5)
 		{
-			b.gotoAndStop(4);
+			button.gotoAndStop(4);
 		}
 	}
 
@@ -374,15 +373,15 @@ public class Screens : MonoBehaviour
 	{
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 		
-		MovieClip b = (MovieClip)e.target;
+		MovieClip button = (MovieClip)e.target;
 		
-		if (b.currentFrame == 2)
+		if (button.currentFrame == 2)
 		{
-			b.gotoAndStop(5);
+			button.gotoAndStop(5);
 		}
-		else if (b.currentFrame == 5)
+		else if (button.currentFrame == 5)
 		{
-			b.gotoAndStop(2);
+			button.gotoAndStop(2);
 		}
 	}
 
@@ -528,13 +527,13 @@ public class Screens : MonoBehaviour
 			// 0.9 s.
 			if (i <= 4)
 			{
-				float castableX = button.x;
+				float targetX = button.x;
 				button.x = -400;
 
 				args = new Hashtable();
 				args.Add("delay", 0.3 * i);
 				args.Add("time", 0.5);
-				args.Add("x", castableX);
+				args.Add("x", targetX);
 				args.Add("transition", "easeOutQuad");
 				args.Add("onStartGameObject", this.gameObject);
 				args.Add("onStartGameMethod", "OnScreenButtonsAppear");
@@ -542,13 +541,13 @@ public class Screens : MonoBehaviour
 			}
 			else
 			{
-				float castableX = button.x;
+				float targetX = button.x;
 				button.x = 900;
 				
 				args = new Hashtable();
 				args.Add("delay", 0.3 * i);
 				args.Add("time", 0.5);
-				args.Add("x", castableX);
+				args.Add("x", targetX);
 				args.Add("transition", "easeOutQuad");
 				args.Add("onStartGameObject", this.gameObject);
 				args.Add("onStartGameMethod", "OnScreenButtonsAppear");
@@ -557,24 +556,23 @@ public class Screens : MonoBehaviour
 		}
 
 		// btnReport
-		MovieClip castableBtnReport = _screenScenario.getChildByName<MovieClip>("btnReport");
-		float castableYBtnReport = castableBtnReport.y;
-		castableBtnReport.y += 200;
+		float btnReportY = btnReport.y;
+		btnReport.y += 200;
 		args = new Hashtable();
 		args.Add("delay", 0.3 * ScenariosManager.scenarios.scenarios.Count + 0.5);
 		args.Add("time", 0.5);
-		args.Add("y", castableYBtnReport);
-		Tweener.addTween(castableBtnReport, args);
+		args.Add("y", btnReportY);
+		Tweener.addTween(btnReport, args);
 
 		// btnBack
-		MovieClip castableBtnBack = _screenScenario.getChildByName<MovieClip>("btnBack");
-		float castableYBtnBack = castableBtnBack.y;
-		castableBtnBack.y += 150;
+		MovieClip btnBack = _screenScenario.getChildByName<MovieClip>("btnBack");
+		float btnBackY = btnBack.y;
+		btnBack.y += 150;
 		args = new Hashtable();
 		args.Add("delay", 0.3 * ScenariosManager.scenarios.scenarios.Count + 0.8);
 		args.Add("time", 0.5);
-		args.Add("y", castableYBtnBack);
-		Tweener.addTween(castableBtnBack, args);
+		args.Add("y", btnBackY);
+		Tweener.addTween(btnBack, args);
 
 		// A tween with no property acts as a timer. Scenario clicks stay unwired until it ends, so
 		// nothing can be picked during the slide-in. With 5 scenarios it lasts 2.5 s.
@@ -624,7 +622,7 @@ public class Screens : MonoBehaviour
 				args = new Hashtable();
 				// The duration is frame count divided by 24, so the tween plays the clip at 24
 				// fps. For example, 36 frames last 1.5 s.
-				args.Add("time", (1f * coche.totalFrames / 24f));
+				args.Add("time", (coche.totalFrames / 24f));
 				args.Add("gotoAndStop", coche.totalFrames);
 
 				// The drop and stars follow only a full success; other outcomes just show the
@@ -651,7 +649,7 @@ public class Screens : MonoBehaviour
 				// The unlock waits 1 s unless it is the first scenario, and 1 s more when this
 				// record's success is a full success. Delays range from 0 to 2 s.
 				args.Add("delay", (i > 0 ? 1.0 : 0.0) + (scenario.success == Constants.GAMEOVER_SUCCESS ? 1.0 : 0.0));
-				args.Add("time", 1f * locker.totalFrames / 24f);
+				args.Add("time", locker.totalFrames / 24f);
 				args.Add("gotoAndStop", locker.totalFrames);
 				args.Add("onStartGameObject", this.gameObject);
 				args.Add("onStartGameMethod", "OnButtonStartUnlock");
@@ -709,7 +707,7 @@ public class Screens : MonoBehaviour
 		mc.visible = true;
 
 		Hashtable args = new Hashtable();
-		args.Add("time", 1f * mc.totalFrames / 24f);
+		args.Add("time", mc.totalFrames / 24f);
 		args.Add("gotoAndStop", mc.totalFrames); 
 		args.Add("onCompleteGameObject", this.gameObject);
 		args.Add("onCompleteGameMethod", "OnButtonSucceededFull");
@@ -784,18 +782,18 @@ public class Screens : MonoBehaviour
 		// frame 2. Without the restore, the children would keep whatever state that frame sets.
 		string title = mc.getChildByName<TextField>("title").text;
 		bool visibleCoche = mc.getChildByName<MovieClip>("coche").visible;
-		int	gotoAndStopGoutte = mc.getChildByName<MovieClip>("goutte").currentFrame;
+		int	goutteFrame = mc.getChildByName<MovieClip>("goutte").currentFrame;
 		
 		OnButtonEnter(e);
 		
 		mc.getChildByName<TextField>("title").text = title;
 		mc.getChildByName<MovieClip>("coche").visible = visibleCoche;
-		mc.getChildByName<MovieClip>("goutte").gotoAndStop(gotoAndStopGoutte);
+		mc.getChildByName<MovieClip>("goutte").gotoAndStop(goutteFrame);
 		
 		mc.getChildByName<MovieClip>("locker").visible = false;
 		mc.getChildByName<MovieClip>("stars").visible = false;
 		
-		string name = (e.currentTarget as MovieClip).name;
+		string name = mc.name;
 		// The scenario index is read from the last character of the button name, so this only
 		// works for names ending in a single digit 1 to 9. For example, "btnScenario4" gives index
 		// 3.
@@ -828,13 +826,13 @@ public class Screens : MonoBehaviour
 
 		string title = mc.getChildByName<TextField>("title").text;
 		bool visibleCoche = mc.getChildByName<MovieClip>("coche").visible;
-		int	gotoAndStopGoutte = mc.getChildByName<MovieClip>("goutte").currentFrame;
+		int	goutteFrame = mc.getChildByName<MovieClip>("goutte").currentFrame;
 		
 		OnButtonLeave(e);
 		
 		mc.getChildByName<TextField>("title").text = title;
 		mc.getChildByName<MovieClip>("coche").visible = visibleCoche;
-		mc.getChildByName<MovieClip>("goutte").gotoAndStop(gotoAndStopGoutte);
+		mc.getChildByName<MovieClip>("goutte").gotoAndStop(goutteFrame);
 		
 		mc.getChildByName<MovieClip>("locker").visible = false;
 		mc.getChildByName<MovieClip>("stars").visible = false;
@@ -873,7 +871,7 @@ public class Screens : MonoBehaviour
 			Tweener.addTween(button, args);
 		}
 
-		HideScenarioButton();
+		HideBackAndReportButtons();
 
 		string name = (e.currentTarget as MovieClip).name;
 		// One-based number taken from the last digit of the button name; the scenario lists below
@@ -999,7 +997,7 @@ public class Screens : MonoBehaviour
 			Tweener.addTween(button, args);
 		}
 
-		ShowScenarioButton();
+		ShowBackAndReportButtons();
 	}
 
 	void OnButtonScenarioReappear()
@@ -1011,35 +1009,35 @@ public class Screens : MonoBehaviour
 	/// The y positions are reset from the stored constants, because the slide-in tween may have
 	/// been removed while the buttons were still offset.
 	/// </summary>
-	void ShowScenarioButton()
+	void ShowBackAndReportButtons()
 	{
 		int nbOfButton = ScenariosManager.scenarios.scenarios.Count;
 		
 		// btnBack
-		MovieClip castableBtnBack = _screenScenario.getChildByName<MovieClip>("btnBack");
-		castableBtnBack.y = _scenariobackBtnY;
+		MovieClip btnBack = _screenScenario.getChildByName<MovieClip>("btnBack");
+		btnBack.y = _scenarioBackBtnY;
 		Hashtable args = new Hashtable();
 		args.Add("delay", 0.2 * nbOfButton);
 		args.Add("time", 0.5);
 		args.Add("alpha", 1);
-		Tweener.removeTweens(castableBtnBack);
-		Tweener.addTween(castableBtnBack, args);
+		Tweener.removeTweens(btnBack);
+		Tweener.addTween(btnBack, args);
 
 		// btnReport
-		MovieClip castableBtnReport = _screenScenario.getChildByName<MovieClip>("btnReport");
-		castableBtnReport.y = _scenarioReportBtnY;
+		MovieClip btnReport = _screenScenario.getChildByName<MovieClip>("btnReport");
+		btnReport.y = _scenarioReportBtnY;
 		args = new Hashtable();
 		args.Add("delay", 0.2 * nbOfButton);
 		args.Add("time", 0.5);
 		args.Add("alpha", 1);
-		Tweener.removeTweens(castableBtnReport);
-		Tweener.addTween(castableBtnReport, args);
+		Tweener.removeTweens(btnReport);
+		Tweener.addTween(btnReport, args);
 	}
 
 	/// <summary>
 	/// Pending tweens are removed first so a running slide-in cannot override the fade.
 	/// </summary>
-	void HideScenarioButton()
+	void HideBackAndReportButtons()
 	{
 		MovieClip btnBack = _screenScenario.getChildByName<MovieClip>("btnBack");
 		Hashtable args = new Hashtable();
@@ -1095,15 +1093,14 @@ public class Screens : MonoBehaviour
 		_reportScreen = new ReportScreen(_screenReport, _game);
 
 		// btnBack
-		MovieClip castableBtnBack = _screenReport.getChildByName<MovieClip>("btnBack");
-		float castableYBtnBack = castableBtnBack.y;
-		castableBtnBack.y += 150;
+		float btnBackY = btnBack.y;
+		btnBack.y += 150;
 		args = new Hashtable();
 		args.Add("delay", 0.3);
 		args.Add("time", 0.5);
-		args.Add("y", castableYBtnBack);
+		args.Add("y", btnBackY);
 		args.Add("transition", "easeOutQuad");
-		Tweener.addTween(castableBtnBack, args);
+		Tweener.addTween(btnBack, args);
 	}
 
 	void OnReportButtonBackClick(CEvent e)
@@ -1176,13 +1173,13 @@ public class Screens : MonoBehaviour
 
 			if (i < 4)
 			{
-				float castableX = button.x;
+				float targetX = button.x;
 				button.x = -400;
 				
 				args = new Hashtable();
 				args.Add("delay", 0.3 * i);
 				args.Add("time", 0.5);
-				args.Add("x", castableX);
+				args.Add("x", targetX);
 				args.Add("transition", "easeOutQuad");
 				args.Add("onStartGameObject", this.gameObject);
 				args.Add("onStartGameMethod", "OnScreenButtonsAppear");
@@ -1190,13 +1187,13 @@ public class Screens : MonoBehaviour
 			}
 			else
 			{
-				float castableX = button.x;
+				float targetX = button.x;
 				button.x = 900;
 				
 				args = new Hashtable();
 				args.Add("delay", 0.3 * i);
 				args.Add("time", 0.5);
-				args.Add("x", castableX);
+				args.Add("x", targetX);
 				args.Add("transition", "easeOutQuad");
 				args.Add("onStartGameObject", this.gameObject);
 				args.Add("onStartGameMethod", "OnScreenButtonsAppear");
@@ -1271,28 +1268,28 @@ public class Screens : MonoBehaviour
 		_stage.addChild(_screenProfile);
 
 		// btnCreate
-		MovieClip castableBtnCreate = _screenProfile.getChildByName<MovieClip>("btnCreate");
-		float castableYBtnCreate = castableBtnCreate.y;
-		castableBtnCreate.y += 150;
+		MovieClip btnCreate = _screenProfile.getChildByName<MovieClip>("btnCreate");
+		float btnCreateY = btnCreate.y;
+		btnCreate.y += 150;
 		args = new Hashtable();
 		// The create button arrives after the eighth profile button has started at 0.3 * 7 = 2.1
 		// s; the back button follows 0.3 s later.
 		args.Add("delay", 0.3 * 8);
 		args.Add("time", 0.5);
-		args.Add("y", castableYBtnCreate);
+		args.Add("y", btnCreateY);
 		args.Add("transition", "easeOutQuad");
-		Tweener.addTween(castableBtnCreate, args);
+		Tweener.addTween(btnCreate, args);
 
 		// btnBack
-		MovieClip castableBtnBack = _screenProfile.getChildByName<MovieClip>("btnBack");
-		float castableYBtnBack = castableBtnBack.y;
-		castableBtnBack.y += 150;
+		MovieClip btnBack = _screenProfile.getChildByName<MovieClip>("btnBack");
+		float btnBackY = btnBack.y;
+		btnBack.y += 150;
 		args = new Hashtable();
 		args.Add("delay", 0.3 * 9);
 		args.Add("time", 0.5);
-		args.Add("y", castableYBtnBack);
+		args.Add("y", btnBackY);
 		args.Add("transition", "easeOutQuad");
-		Tweener.addTween(castableBtnBack, args);
+		Tweener.addTween(btnBack, args);
 
 		// Timer tween: profile clicks are wired only after 3 s, when the intro tweens have mostly
 		// run.
@@ -1451,7 +1448,7 @@ public class Screens : MonoBehaviour
 		}
 	}
 
-	void ShowProfileButtons2()
+	void ShowCreateAndBackButtons()
 	{
 		MovieClip btnCreate = _screenProfile.getChildByName<MovieClip>("btnCreate");
 		MovieClip btnBack = _screenProfile.getChildByName<MovieClip>("btnBack");
@@ -1467,7 +1464,7 @@ public class Screens : MonoBehaviour
 		Tweener.addTween(btnBack, args);
 	}
 
-	void HideProfileButtons2()
+	void HideCreateAndBackButtons()
 	{
 		MovieClip btnCreate = _screenProfile.getChildByName<MovieClip>("btnCreate");
 		MovieClip btnBack = _screenProfile.getChildByName<MovieClip>("btnBack");
@@ -1484,7 +1481,7 @@ public class Screens : MonoBehaviour
 	void OnProfileButtonCreateClick(CEvent e)
 	{
 		HideProfileButtons();
-		HideProfileButtons2();
+		HideCreateAndBackButtons();
 
 		_cheatCodeUsed = false;
 
@@ -1550,14 +1547,14 @@ public class Screens : MonoBehaviour
 			btnDelete = button.getChildByName<MovieClip>("btnDelete");
 		}
 
-		string name = (e.currentTarget as MovieClip).name;
+		string name = button.name;
 		// Slot number taken from the last digit of the name; 8 is the tutor slot.
 		_profileIndex = (int.Parse(name.Substring(name.Length-1)));
 
 		if (btnDelete != null)
 		{
 			HideProfileButtons();
-			HideProfileButtons2();
+			HideCreateAndBackButtons();
 
 			// The profile to delete is also made the current player, so its name can go into the
 			// confirmation text.
@@ -1585,7 +1582,7 @@ public class Screens : MonoBehaviour
 			else // tutor slot
 			{
 				HideProfileButtons();
-				HideProfileButtons2();
+				HideCreateAndBackButtons();
 				
 				_game.currentPlayer = GameData.GetPlayerTutor();
 				_screenProfilePopupPassword.visible = true;
@@ -1616,11 +1613,11 @@ public class Screens : MonoBehaviour
 			// packed, this is the slot just after the last filled one.
 			for (int i = 0; i < 8; ++i)
 			{
-				MovieClip tmp = _screenProfile.getChildByName<MovieClip>("btnProfile" + (i+1));
-				if (tmp.currentFrame == 1)
+				MovieClip slot = _screenProfile.getChildByName<MovieClip>("btnProfile" + (i+1));
+				if (slot.currentFrame == 1)
 				{
 					_profileIndex = (i+1);
-					button = tmp;
+					button = slot;
 					break;
 				}
 			}
@@ -1653,7 +1650,7 @@ public class Screens : MonoBehaviour
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 		
 		ShowProfileButtons();
-		ShowProfileButtons2();
+		ShowCreateAndBackButtons();
 	}
 
 	void OnProfileDeleteButtonYesClick(CEvent e)
@@ -1688,7 +1685,7 @@ public class Screens : MonoBehaviour
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 
 		ShowProfileButtons();
-		ShowProfileButtons2();
+		ShowCreateAndBackButtons();
 	}
 
 	void OnProfileDeleteButtonNoClick(CEvent e)
@@ -1698,7 +1695,7 @@ public class Screens : MonoBehaviour
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 		
 		ShowProfileButtons();
-		ShowProfileButtons2();
+		ShowCreateAndBackButtons();
 	}
 
 	void OnProfilePasswordButtonOKClick(CEvent e)
@@ -1742,7 +1739,7 @@ public class Screens : MonoBehaviour
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 
 		ShowProfileButtons();
-		ShowProfileButtons2();
+		ShowCreateAndBackButtons();
 	}
 
 	void OnProfileMessageButtonOKClick(CEvent e)
@@ -1752,7 +1749,7 @@ public class Screens : MonoBehaviour
 		SoundManager2.GOPlaySound("33-fermeture popup", false);
 
 		ShowProfileButtons();
-		ShowProfileButtons2();
+		ShowCreateAndBackButtons();
 	}
 
 	/// <summary>
