@@ -8,7 +8,7 @@ public class Game : MonoBehaviour
     public const int MAX_ACTIVITIES_PER_DAY = 6;
     public const int MAX_TIME_INACTIVITY = 30;
 
-    public const int HEALTH_MULTIPLIER = 10;
+    public const int INITIAL_HEALTH = 10;
 
     private bool _pause = false;
     public bool pause { get { return _pause; } set { _pause = value; } }
@@ -209,7 +209,7 @@ public class Game : MonoBehaviour
         hud.SetDayTime(_dayTime);
         hud.SetDay(_day);
         hud.SetWeek(_week);
-        hud.SetHealth(Game.HEALTH_MULTIPLIER, false);
+        hud.SetHealth(INITIAL_HEALTH, false);
         hud.ResetGoals();
         hud.ResetInventory();
 
@@ -534,7 +534,7 @@ public class Game : MonoBehaviour
 
         foreach (Activity activity in aGroup.activities)
         {
-            foreach (ActivityState activityState in GetComponent<Game>().activitiesState)
+            foreach (ActivityState activityState in activitiesState)
             {
                 if (activityState.id == activity.id && activityState.drawn)
                 {
@@ -571,7 +571,7 @@ public class Game : MonoBehaviour
 
             foreach (Activity activity in aGroup.activities)
             {
-                foreach (ActivityState activityState in GetComponent<Game>().activitiesState)
+                foreach (ActivityState activityState in activitiesState)
                 {
                     if (activityState.id == activity.id && activityState.drawn)
                     {
@@ -950,14 +950,14 @@ public class Game : MonoBehaviour
                 break;
             case "setMessage2":
                 vars = splitIntoVars(words[1]);
-                string textNewDay = ScenarioManager.scenario.texts.Find(obj => obj.id == vars[0]).data;
+                string textMessage = ScenarioManager.scenario.texts.Find(obj => obj.id == vars[0]).data;
                 if (vars.Length == 1)
                 {
-                    hud.SetMessage(textNewDay, false);
+                    hud.SetMessage(textMessage, false);
                 }
                 else
                 {
-                    hud.SetMessage(textNewDay, bool.Parse(vars[1]));
+                    hud.SetMessage(textMessage, bool.Parse(vars[1]));
                 }
                 break;
             case "setPopup":
@@ -1135,7 +1135,8 @@ public class Game : MonoBehaviour
 
     private bool CheckComparison(Action action, string activityId)
     {
-        object first, second;
+        object first;
+        float second;
 
         // The condition has three space-separated tokens, "<subject> <op> <number>", for example
         // "nbUses sup 2". Exactly one space between tokens is required because the split does not
@@ -1176,13 +1177,13 @@ public class Game : MonoBehaviour
         switch (words[1])
         {
             case "equ":
-                return ((float)first == (float)second);
+                return ((float)first == second);
             case "sup":
-                return ((float)first > (float)second);
+                return ((float)first > second);
             case "inf":
-                return ((float)first < (float)second);
+                return ((float)first < second);
             case "dif":
-                return ((float)first != (float)second);
+                return ((float)first != second);
         }
 
         return false;
