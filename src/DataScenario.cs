@@ -150,7 +150,7 @@ public class DataScenario
 		JSONClass scenarioNode = new JSONClass();
 		scenarioNode["scenario_id"] = id;
 
-		bool allObjectivesWithoutError = false;
+		bool hasObjectiveWithError = false;
 
 		JSONNode objectivesNodeArray = new JSONArray();
 		if( savedObjectives != null && savedObjectives.Count > 0 )
@@ -159,13 +159,13 @@ public class DataScenario
 			{
 				if( savedObjectives[i].errorNb > 0 )
 				{
-					allObjectivesWithoutError = true;
+					hasObjectiveWithError = true;
 				}
 				objectivesNodeArray.Add( savedObjectives[i].ToJsonNode(i) );
 			}
 		}
 
-		if( allObjectivesWithoutError )
+		if( hasObjectiveWithError )
 		{
 			scenarioNode["scenario_success_type"] = "0";
 		}

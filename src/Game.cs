@@ -233,7 +233,7 @@ public class Game : MonoBehaviour
             string sceneNeutral =
                 "Scene_Outside_Neutral" + (_playerSex == Sex.Male ? "_H" : "_F");
 
-            _scenesManager.ShowScene2(sceneNeutral);
+            _scenesManager.ShowSceneWithoutFeedback(sceneNeutral);
 
             hud.ShowNextTuto();
         }

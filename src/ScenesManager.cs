@@ -105,7 +105,7 @@ public class ScenesManager : MonoBehaviour
 	/// <summary>
 	/// Unlike ShowScene, this skips the busy check and sets no feedback or backache flag.
 	/// </summary>
-	public void ShowScene2(string id)
+	public void ShowSceneWithoutFeedback(string id)
 	{
 		_scenePlaying = true;
 		
@@ -127,7 +127,7 @@ public class ScenesManager : MonoBehaviour
 		ObjectUtils.SetVisible(scene.transform, true);
 		iTween.FadeTo(scene, iTween.Hash("alpha", 1, "time", FADE_TIME, "oncompletetarget", gameObject, "oncomplete", "SceneShown", "oncompleteparams", scene));
 
-		scene.GetComponent<Scene>().Play();
+		sceneComponent.Play();
 	}
 
 	/// <summary>
@@ -177,7 +177,7 @@ public class ScenesManager : MonoBehaviour
 		ObjectUtils.SetVisible(scene.transform, true);
 		iTween.FadeTo(scene, iTween.Hash("alpha", 1, "time", FADE_TIME, "oncompletetarget", gameObject, "oncomplete", "SceneShown", "oncompleteparams", scene));
 
-		scene.GetComponent<Scene>().Play();
+		sceneComponent.Play();
 
 		// With backache enabled, only positive feedback gets an effect here; negative feedback
 		// waits for the flash in PlayBackache.
@@ -189,7 +189,7 @@ public class ScenesManager : MonoBehaviour
 
 				if(fx != null)
 				{
-					ParticlesFX fxAnim = FXManager.GetFX(_feedback, sceneComponent.place).GetComponent<ParticlesFX>();
+					ParticlesFX fxAnim = fx.GetComponent<ParticlesFX>();
 					fxAnim.Play(Vector3.zero, gameObject);
 					SoundManager2.GOPlaySound("15-Feedback positif", false, 0);
 				}
@@ -200,7 +200,7 @@ public class ScenesManager : MonoBehaviour
 			
 			if(fx != null)
 			{
-				ParticlesFX fxAnim = FXManager.GetFX(_feedback, sceneComponent.place).GetComponent<ParticlesFX>();
+				ParticlesFX fxAnim = fx.GetComponent<ParticlesFX>();
 				fxAnim.Play(Vector3.zero, gameObject);
 				if(_feedback == Feedback.Good || _feedback == Feedback.MentalIncrease)
 				{
@@ -341,7 +341,7 @@ public class ScenesManager : MonoBehaviour
 		_animBackache.transform.localPosition = sceneComponent.character.transform.localPosition;
 		_animBackache.transform.rotation = sceneComponent.character.transform.rotation;
 
-		switch (scene.GetComponent<Scene>().place)
+		switch (sceneComponent.place)
 		{
 		case Place.Left:
 			iTween.FadeTo(windowLeft, iTween.Hash("alpha", 0, "time", FADE_TIME));
@@ -373,7 +373,7 @@ public class ScenesManager : MonoBehaviour
 		// Throws if FXManager has no effect for this feedback and place.
 		ParticlesFX fxAnim = FXManager.GetFX(_feedback, sceneComponent.place).GetComponent<ParticlesFX>();
 
-		switch (scene.GetComponent<Scene>().place)
+		switch (sceneComponent.place)
 		{
 		case Place.Left:
 			flash = flashLeft;

@@ -152,25 +152,25 @@ public class WheelActivity : MonoBehaviour
 		
 		// currentTarget is the fake button the listener was attached to, which identifies slot 0,
 		// 1 or 2.
-		MovieClip clip = (e.currentTarget as MovieClip);
+		MovieClip button = (e.currentTarget as MovieClip);
 		
 		// The sound and hiding above still happen when a scene is playing; only the activity start
 		// is skipped.
 		if (!_scenesManager.scenePlaying)
 		{
-			if (clip == _buttonFake1)
+			if (button == _buttonFake1)
 			{
 				_button1.gotoAndStop(1);
 				_game.hud.HideActivityName();
 				_game.DoActivity(_activities[0].id);
 			}
-			else if (clip == _buttonFake2)
+			else if (button == _buttonFake2)
 			{
 				_button2.gotoAndStop(1);
 				_game.hud.HideActivityName();
 				_game.DoActivity(_activities[1].id);
 			}
-			else if (clip == _buttonFake3)
+			else if (button == _buttonFake3)
 			{
 				_button3.gotoAndStop(1);
 				_game.hud.HideActivityName();
@@ -210,9 +210,9 @@ public class WheelActivity : MonoBehaviour
 			break;
 		}
 			
-		MovieClip clip = (e.currentTarget as MovieClip);
+		MovieClip button = (e.currentTarget as MovieClip);
 		
-		if (clip == _buttonFake1)
+		if (button == _buttonFake1)
 		{
 			_button1.gotoAndStop(2);
 			// Offsets place the name label above each slot: left, centre (higher) and right, in
@@ -220,13 +220,13 @@ public class WheelActivity : MonoBehaviour
 			Vector2 pos = _clip.localToGlobal(new Vector2(-162.0f, -65.0f));
 			_game.hud.ShowActivityName(pos.x, pos.y, _activities[0].name);
 		}
-		else if (clip == _buttonFake2)
+		else if (button == _buttonFake2)
 		{
 			_button2.gotoAndStop(2);
 			Vector2 pos = _clip.localToGlobal(new Vector2(-2.0f, -105.0f));
 			_game.hud.ShowActivityName(pos.x, pos.y, _activities[1].name);
 		}
-		else if (clip == _buttonFake3)
+		else if (button == _buttonFake3)
 		{
 			_button3.gotoAndStop(2);
 			Vector2 pos = _clip.localToGlobal(new Vector2(162.0f, -65.0f));
@@ -249,19 +249,19 @@ public class WheelActivity : MonoBehaviour
 		if (_game.pause)
 			return;
 			
-		MovieClip clip = (e.currentTarget as MovieClip);
+		MovieClip button = (e.currentTarget as MovieClip);
 		
-		if (clip == _buttonFake1)
+		if (button == _buttonFake1)
 		{
 			_button1.gotoAndStop(1);
 			_game.hud.HideActivityName();
 		}
-		else if (clip == _buttonFake2)
+		else if (button == _buttonFake2)
 		{
 			_button2.gotoAndStop(1);
 			_game.hud.HideActivityName();
 		}
-		else if (clip == _buttonFake3)
+		else if (button == _buttonFake3)
 		{
 			_button3.gotoAndStop(1);
 			_game.hud.HideActivityName();
@@ -397,30 +397,30 @@ public class WheelActivity : MonoBehaviour
 		
 		_forceShuffle = true;
 		
-		string groupActivityName = string.Empty;
+		string groupId = string.Empty;
 		
 		switch (name)
 		{
 		case "wheelConsultation":
-			groupActivityName = "SANTE";
+			groupId = "SANTE";
 			break;
 		case "wheelTreatments":
-			groupActivityName = "MEDICAMENT";
+			groupId = "MEDICAMENT";
 			break;
 		case "wheelHobbies":
-			groupActivityName = "LOISIR";
+			groupId = "LOISIR";
 			break;
 		case "wheelQuotidian":
-			groupActivityName = "VIE";
+			groupId = "VIE";
 			break;
 		}
 		// Draw then shuffle; the group read next comes from the static shuffledActivities after
 		// both have run.
-		_game.DrawActivities(groupActivityName);
+		_game.DrawActivities(groupId);
 		
-		_game.ShuffleActivities(groupActivityName);
+		_game.ShuffleActivities(groupId);
 		
-		Group group = Game.shuffledActivities.groups.Find(delegate(Group obj) { return obj.id == groupActivityName; });
+		Group group = Game.shuffledActivities.groups.Find(delegate(Group obj) { return obj.id == groupId; });
 		
 		// The true argument is expected to reach SetActivities with animate set, which starts the
 		// spin.
