@@ -135,18 +135,18 @@ public class HudGUI : MonoBehaviour {
 		
 		// Moments de la journée
 		GUI.contentColor = Color.white;
-		for(int i = 0; i < 6; i++)
+		for(int i = 0; i < Game.MAX_ACTIVITIES_PER_DAY; i++)
 		{
 			// Moments already past are drawn shorter; the current and later ones keep full height.
 			if(_game.dayTime > i)
 			{
-				// 620/6 is integer division, so each slot steps 103 pixels and the float offset
+				// 620/MAX_ACTIVITIES_PER_DAY is integer division, so each slot steps 103 pixels and the float offset
 				// keeps no fraction.
-				GUI.Button(new Rect(x + 130f + i * 620/6, 110f, 98f, 20f), i.ToString());
+				GUI.Button(new Rect(x + 130f + i * 620/Game.MAX_ACTIVITIES_PER_DAY, 110f, 98f, 20f), i.ToString());
 			}
 			else 
 			{
-				GUI.Button(new Rect(x + 130f + i * 620/6, 105f, 98f, 30f), i.ToString());
+				GUI.Button(new Rect(x + 130f + i * 620/Game.MAX_ACTIVITIES_PER_DAY, 105f, 98f, 30f), i.ToString());
 			}
 		}
 	}

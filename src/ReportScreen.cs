@@ -198,7 +198,7 @@ public class ReportScreen
 	
 	void RefreshScenarioBtns()
 	{
-		int startIndex = _scenarioStartingIndex;
+		int scenarioIndex = _scenarioStartingIndex;
 		
 		bool currentScenarioIsUnlocked = false;
 		
@@ -206,22 +206,22 @@ public class ReportScreen
 		{
 			pumpkin.display.MovieClip scenarioBtn = _mcRef.getChildByName<pumpkin.display.MovieClip>("reportBtn_" + i);
 			
-			if (startIndex < _availableScenarioNb)
+			if (scenarioIndex < _availableScenarioNb)
 			{
 				scenarioBtn.visible = true;
 				
 				pumpkin.display.MovieClip lockerTemp = scenarioBtn.getChildByName<pumpkin.display.MovieClip>("locker");
 				
 				//init locker text
-				lockerTemp.getChildByName<pumpkin.text.TextField>("title").text = ScenariosManager.scenarios.scenarios[startIndex].title;
+				lockerTemp.getChildByName<pumpkin.text.TextField>("title").text = ScenariosManager.scenarios.scenarios[scenarioIndex].title;
 				
 				// A scenario is unlocked only if the player has data for it at this index and that
 				// data holds at least one saved objective. Anything else stays locked.
 				if (_dataScenarios.Count == 0)
 					currentScenarioIsUnlocked = false;
-				else if (startIndex < _dataScenarios.Count)
+				else if (scenarioIndex < _dataScenarios.Count)
 				{
-					if (_dataScenarios[startIndex].savedObjectives != null && _dataScenarios[startIndex].savedObjectives.Count > 0)
+					if (_dataScenarios[scenarioIndex].savedObjectives != null && _dataScenarios[scenarioIndex].savedObjectives.Count > 0)
 						currentScenarioIsUnlocked = true;
 					else
 						currentScenarioIsUnlocked = false;
@@ -239,7 +239,7 @@ public class ReportScreen
 				scenarioBtn.getChildByName<pumpkin.display.MovieClip>("goutte").gotoAndStop(2);
 				
 				//init test text
-				scenarioBtn.getChildByName<pumpkin.text.TextField>("title").text = ScenariosManager.scenarios.scenarios[startIndex].title;
+				scenarioBtn.getChildByName<pumpkin.text.TextField>("title").text = ScenariosManager.scenarios.scenarios[scenarioIndex].title;
 
 				// Mouse events go to the button itself, so currentTarget and its name stay
 				// reliable in the handlers.
@@ -251,7 +251,7 @@ public class ReportScreen
 				scenarioBtn.visible = false;
 			}
 			
-			startIndex++;
+			scenarioIndex++;
 		}
 	}
 	
@@ -387,7 +387,7 @@ public class ReportScreen
 		string btnTitle = (mcTemp.getChildByName<pumpkin.text.TextField>("title").text);
 		
 		SoundManager2.GOPlaySound("22-Survol bouton", false, 0);
-		(e.currentTarget as pumpkin.display.MovieClip).gotoAndStop(2);
+		mcTemp.gotoAndStop(2);
 		// The title is saved and written back because changing the frame can reset the text
 		// field's content.
 		mcTemp.getChildByName<pumpkin.text.TextField>("title").text = btnTitle;
@@ -405,7 +405,7 @@ public class ReportScreen
 		
 		string btnTitle = (mcTemp.getChildByName<pumpkin.text.TextField>("title").text);
 		
-		(e.currentTarget as pumpkin.display.MovieClip).gotoAndStop(1);
+		mcTemp.gotoAndStop(1);
 		mcTemp.getChildByName<pumpkin.text.TextField>("title").text = btnTitle;
 		mcTemp.getChildByName<pumpkin.display.MovieClip>("goutte").gotoAndStop(2);
 		mcTemp.getChildByName<pumpkin.display.MovieClip>("locker").visible = false;

@@ -6,9 +6,9 @@ using UnityEngine;
 /// </summary>
 public class SoundGO : MonoBehaviour
 {
-    private	IEnumerator DestroyCoroutine( float f )
+    private	IEnumerator DestroyCoroutine( float delay )
     {
-        yield return new WaitForSeconds(f);
+        yield return new WaitForSeconds(delay);
         GameObject.Destroy(gameObject);
     }
    

@@ -31,14 +31,12 @@ public class SoundManager2 : MonoBehaviour {
 	
 	public void OnOptionFXMute( params object[] list )
 	{
-		bool b = (bool)list[0];
-		_bFXOn = b;
+		_bFXOn = (bool)list[0];
 	}
 	
 	public void OnMusicMute( params object[] list )
 	{
-		bool b = (bool)list[0];
-		_bMusicOn = b;
+		_bMusicOn = (bool)list[0];
 		PlayMusic(_bMusicOn);
 	}
 	
@@ -79,8 +77,8 @@ public class SoundManager2 : MonoBehaviour {
 		// muted.
 		if (_bFXOn)
 		{
-			AudioClip a = GetSoundByName(sNameSound);
-	        if (a == null)
+			AudioClip clip = GetSoundByName(sNameSound);
+	        if (clip == null)
 	            Debug.LogError("The sound " + sNameSound + " hasn't been found !!");
 	        else
 	        {
@@ -95,7 +93,7 @@ public class SoundManager2 : MonoBehaviour {
 	            
 				if (bLoop)
 				{
-					audio.clip = a;
+					audio.clip = clip;
 					audio.Play();
 					// Looping sounds live for fLoopDuration seconds; with the default 0 the object
 					// is destroyed on the next frame.
@@ -103,10 +101,10 @@ public class SoundManager2 : MonoBehaviour {
 				}
 				else
 				{
-					audio.PlayOneShot(a);
+					audio.PlayOneShot(clip);
 					// One-shot objects last exactly the clip length, e.g. a 1.2 s clip frees its
 					// object after 1.2 s.
-					instance.SendMessage("DestroyCoroutine", a.length);	
+					instance.SendMessage("DestroyCoroutine", clip.length);	
 				}
 	        }
 		}
@@ -123,16 +121,16 @@ public class SoundManager2 : MonoBehaviour {
 	
 	public static void ChangeMusic(string sNameMusic)
 	{
-		AudioClip a = GetSoundByName(sNameMusic);
+		AudioClip clip = GetSoundByName(sNameMusic);
         
-		if (a == null)
+		if (clip == null)
 		{
             Debug.LogError("The sound " + sNameMusic + " hasn't been found !!");
 			_Instance.GetComponent<AudioSource>().Stop();
 		}
         else
 		{
-			_Instance.GetComponent<AudioSource>().clip = a;
+			_Instance.GetComponent<AudioSource>().clip = clip;
 			// Resets volume to 0.5, undoing an earlier FadeOutMusic.
 			_Instance.GetComponent<AudioSource>().volume = 0.5f;
 			PlayMusic(true);
