@@ -5,7 +5,7 @@ public class HudTests
 {
 	const string Yellow = " RGBA(1.000, 0.920, 0.016, 1.000)", White = " RGBA(1.000, 1.000, 1.000, 1.000)";
 
-	// Job 18: timed messages in yellow for 10 s each, then the permanent one in white.
+	// Timed messages in yellow for 10 s each, then the permanent one in white.
 	[Fact]
 	public void TimedMessagesQueueInYellowThenThePermanentOneShowsInWhite()
 	{
@@ -23,7 +23,7 @@ public class HudTests
 		}
 	}
 
-	// Job 19: yes/no, choice (OK without a pick does nothing) and activity popups.
+	// Yes/no, choice (OK without a pick does nothing) and activity popups.
 	[Fact]
 	public void PopupsRunThePickedCallbackOrActivity()
 	{
@@ -52,7 +52,7 @@ public class HudTests
 		}
 	}
 
-	// Job 23: the HUD exit button; the next game starts with no message of this one.
+	// The HUD exit button; the next game starts with no message of this one.
 	[Fact]
 	public void ExitAsksThenNoResumesAndYesGoesToTheTitle()
 	{
@@ -73,7 +73,7 @@ public class HudTests
 		}
 	}
 
-	// Job 24: the HUD settings popup.
+	// The HUD settings popup.
 	[Fact]
 	public void SettingsToggleSoundMusicFullscreenAndOKResumes()
 	{
@@ -95,7 +95,7 @@ public class HudTests
 		}
 	}
 
-	// Job 27: F2 debug overlay.
+	// F2 debug overlay.
 	[Fact]
 	public void F2ShowsVariablesListenersAndLogThatResetClears()
 	{

@@ -21,7 +21,7 @@ public class ScriptTests
 		return (float)run.Game.variables[name];
 	}
 
-	// Job 15: scenario 2 plays through its script (variables, listeners, callbacks, nested ifs) to a full success.
+	// Scenario 2 plays through its script (variables, listeners, callbacks, nested ifs) to a full success.
 	[Fact]
 	public void Scenario2ScriptPlaysThroughToFullSuccess()
 	{
